@@ -16,7 +16,7 @@ namespace Niagara.Design
         /// The Execute method creates a modal WPF dialog and displays it 
         /// as the UI for this wizard.
         /// </summary>
-        public void Execute(Object application, int hwndOwner, ref Object[] contextParams,
+        public void Execute(Object application, IntPtr hwndOwner, ref Object[] contextParams,
 	        ref Object[] customParams, ref wizardResult retval)
         {
             // Create the window, defined as a XAML dialog.
