@@ -12,9 +12,9 @@ using System.Runtime.Versioning;
 namespace Niagara.Core
 {
     /// <summary>
-    /// Wraps EntityClassGenerator. When a metadata provider is given, it copies validation
-    /// attributes onto generated entity properties and injects a ValidateProperty call at the start
-    /// of every property setter.
+    /// Wraps EntityClassGenerator. When GenerateValidation is set and a metadata provider is given,
+    /// it copies validation attributes onto generated entity properties and injects a
+    /// ValidateProperty call at the start of every property setter.
     /// </summary>
     public class ValidationDataServiceProxyGenerator
     {
@@ -113,7 +113,7 @@ namespace Niagara.Core
 
         private void gen_OnPropertyGenerated(object sender, PropertyGeneratedEventArgs e)
         {
-            if(_metadataProvider != null)
+            if(_generateValidation && _metadataProvider != null)
             {
                 // Only plain EdmProperty members are handled, so navigation properties get neither
                 // attributes nor a validation call. The property is also skipped when the owning
@@ -150,7 +150,7 @@ namespace Niagara.Core
         /// </summary>
         private void gen_OnTypeGenerated(object sender, TypeGeneratedEventArgs e)
         {
-            if(_metadataProvider != null)
+            if(_generateValidation && _metadataProvider != null)
             {
                 if (e.TypeSource.BuiltInTypeKind == BuiltInTypeKind.EntityType)
                 {
