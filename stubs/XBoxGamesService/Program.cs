@@ -18,7 +18,7 @@ namespace XBoxGamesService
             Uri root = new Uri(args[0].EndsWith("/") ? args[0] : args[0] + "/");
             byte[] metadata = Encoding.UTF8.GetBytes(Metadata().ToString());
             var listener = new HttpListener();
-            listener.Prefixes.Add(root.ToString());
+            listener.Prefixes.Add(root.GetLeftPart(UriPartial.Authority) + "/");
             listener.Start();
             Console.WriteLine("Serving {0}$metadata", root);
             while (true)
