@@ -7,6 +7,10 @@ using System.Data.Objects.DataClasses;
 using XBoxGames.Data;
 using System.ComponentModel.DataAnnotations;
 
+[assembly: EdmSchema]
+[assembly: EdmRelationship("XBoxGamesModel", "FK_Games_Genre_SimpleGames_Genres", "Genres", System.Data.Metadata.Edm.RelationshipMultiplicity.ZeroOrOne, typeof(XBoxGames.Data.Genre), "Games", System.Data.Metadata.Edm.RelationshipMultiplicity.Many, typeof(XBoxGames.Data.Game))]
+[assembly: EdmRelationship("XBoxGamesModel", "FK_Games_Rating_SimpleGames_Ratings", "Ratings", System.Data.Metadata.Edm.RelationshipMultiplicity.ZeroOrOne, typeof(XBoxGames.Data.Rating), "Games", System.Data.Metadata.Edm.RelationshipMultiplicity.Many, typeof(XBoxGames.Data.Game))]
+
 namespace XBoxGames.Data
 {
     #region Entities
