@@ -72,10 +72,10 @@ namespace NiagaraDataServiceUtil.Tests
             return results.CompiledAssembly;
         }
 
-        private static Type ValidationErrorOnSet(Type type, string property, object value)
+        private static void AssertRejected(Type type, string property, object value)
         {
             var e = Assert.Throws<TargetInvocationException>(() => type.GetProperty(property).SetValue(Activator.CreateInstance(type), value));
-            return e.InnerException.GetType();
+            Assert.IsType<ValidationException>(e.InnerException);
         }
 
         private static bool HasValidationAttribute(Type type)
@@ -89,8 +89,8 @@ namespace NiagaraDataServiceUtil.Tests
             Assert.Equal(0, Generate("/v"));
             Assembly client = Compile();
             Type game = client.GetType("XBoxClient.Game");
-            Assert.Equal(typeof(ValidationException), ValidationErrorOnSet(game, "Name", new string('x', 101)));
-            Assert.Equal(typeof(ValidationException), ValidationErrorOnSet(game, "Price", 2000m));
+            AssertRejected(game, "Name", new string('x', 101));
+            AssertRejected(game, "Price", 2000m);
             game.GetProperty("Name").SetValue(Activator.CreateInstance(game), "Halo");
             Assert.False(HasValidationAttribute(client.GetType("XBoxClient.Genre")));
             Assert.False(HasValidationAttribute(client.GetType("XBoxClient.Rating")));
@@ -121,14 +121,13 @@ namespace NiagaraDataServiceUtil.Tests
             Assembly client = Compile();
             Assert.Contains(typeof(System.ComponentModel.INotifyPropertyChanged), client.GetType("XBoxClient.Game").GetInterfaces());
             Assert.Equal("DataServiceCollection`1", client.GetType("XBoxClient.Genre").GetProperty("Games").PropertyType.Name);
-
         }
 
         [Fact]
         public void BindingCodeWithVersion1IsAnError()
         {
             Assert.Equal(-1, Generate("/b", "/c:V1"));
-            Assert.Contains("1 errors occurred during code generation.", _console);
+            Assert.Contains("DataServiceCollection needs data service code version V2", _console);
         }
 
         [Fact]
