@@ -135,14 +135,16 @@ namespace System.Data.Services.Design
                     errors.Add(Error(string.Format("The property {0}.{1} has the unknown type {2}.", name, propertyName, edmType)));
                     continue;
                 }
-                Type clrType = PrimitiveType.GetEdmPrimitiveType(kind).ClrEquivalentType;
+                PrimitiveType primitive = PrimitiveType.GetEdmPrimitiveType(kind);
+                Type clrType = primitive.ClrEquivalentType;
                 if (clrType.IsValueType && (string)property.Attribute("Nullable") != "false")
                     clrType = typeof(Nullable<>).MakeGenericType(clrType);
                 AddProperty(type, propertyName, new CodeTypeReference(clrType), null,
-                    New<EdmProperty>(propertyName, TypeUsage.CreateDefaultTypeUsage(PrimitiveType.GetEdmPrimitiveType(kind))));
+                    New<EdmProperty>(propertyName, TypeUsage.CreateDefaultTypeUsage(primitive)));
             }
             foreach (XElement navigation in Children(new[] { entity }, "NavigationProperty"))
             {
+                string propertyName = (string)navigation.Attribute("Name");
                 string association = LocalName((string)navigation.Attribute("Relationship"));
                 XElement end = Children(Children(schemas, "Association").Where(a => (string)a.Attribute("Name") == association), "End")
                     .First(e => (string)e.Attribute("Role") == (string)navigation.Attribute("ToRole"));
@@ -151,16 +153,21 @@ namespace System.Data.Services.Design
                 CodeExpression initial = null;
                 if ((string)end.Attribute("Multiplicity") == "*")
                 {
-                    propertyType = UseDataServiceCollection
-                        ? new CodeTypeReference(ClientNamespace + "DataServiceCollection", propertyType)
-                        : new CodeTypeReference("System.Collections.ObjectModel.Collection", propertyType);
-                    initial = UseDataServiceCollection
-                        ? new CodeObjectCreateExpression(propertyType, new CodePrimitiveExpression(null), new CodeFieldReferenceExpression(new CodeTypeReferenceExpression(ClientNamespace + "TrackingMode"), "None"))
-                        : new CodeObjectCreateExpression(propertyType);
+                    if (UseDataServiceCollection)
+                    {
+                        propertyType = new CodeTypeReference(ClientNamespace + "DataServiceCollection", propertyType);
+                        initial = new CodeObjectCreateExpression(propertyType, new CodePrimitiveExpression(null),
+                            new CodeFieldReferenceExpression(new CodeTypeReferenceExpression(ClientNamespace + "TrackingMode"), "None"));
+                    }
+                    else
+                    {
+                        propertyType = new CodeTypeReference("System.Collections.ObjectModel.Collection", propertyType);
+                        initial = new CodeObjectCreateExpression(propertyType);
+                    }
                 }
                 EntityType targetType = New<EntityType>(target, schemaNamespace, DataSpace.CSpace);
-                AddProperty(type, (string)navigation.Attribute("Name"), propertyType, initial,
-                    New<NavigationProperty>((string)navigation.Attribute("Name"), TypeUsage.CreateDefaultTypeUsage(targetType)));
+                AddProperty(type, propertyName, propertyType, initial,
+                    New<NavigationProperty>(propertyName, TypeUsage.CreateDefaultTypeUsage(targetType)));
             }
             type.Members.AddRange(typeEvent.AdditionalMembers.ToArray());
             return type;
