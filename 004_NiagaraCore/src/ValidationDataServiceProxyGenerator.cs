@@ -24,6 +24,7 @@ namespace Niagara.Core
         private string _rootNamespace;
         
         private string _currentTypeName;
+        private bool _ownsOutputWriter;
         
         private LanguageOption _language = default(LanguageOption);
         /// <summary>
@@ -74,12 +75,12 @@ namespace Niagara.Core
         }
 
         /// <summary>
-        /// The StreamWriter created here is flushed by GenerateCode, but it is never closed by this
-        /// class.
+        /// The StreamWriter created here is flushed and closed by GenerateCode.
         /// </summary>
         public ValidationDataServiceProxyGenerator(XmlReader edmMetadata, string outputFilename, string rootNamespace, IAttributeMetadataProvider metadataProvider) :
             this(edmMetadata, new StreamWriter(outputFilename), rootNamespace, metadataProvider)
         {
+            _ownsOutputWriter = true;
         }
         public ValidationDataServiceProxyGenerator(XmlReader edmMetadata, string outputFilename, string rootNamespace) :
             this(edmMetadata, outputFilename, rootNamespace, null)
@@ -106,8 +107,10 @@ namespace Niagara.Core
             codeGen.Version = _dataServiceVersion;
             IList<EdmSchemaError> result = codeGen.GenerateCode(_edmMetadata, _outputWriter, _rootNamespace);
             // Flushing is required so that buffered output reaches a file-backed writer even when
-            // the writer is not disposed.
+            // the writer is not disposed. A writer this class created is closed as well.
             _outputWriter.Flush();
+            if (_ownsOutputWriter)
+                _outputWriter.Close();
             return result;
         }
 
@@ -146,7 +149,8 @@ namespace Niagara.Core
         /// <summary>
         /// Records the fully qualified name of the entity type that the following property events
         /// belong to. Every entity type also gets the ValidateProperty method that the setters
-        /// call.
+        /// call. Any other type, such as a complex type, clears the name, because it gets no such
+        /// method.
         /// </summary>
         private void gen_OnTypeGenerated(object sender, TypeGeneratedEventArgs e)
         {
@@ -177,6 +181,10 @@ namespace Niagara.Core
 
                     e.AdditionalMembers.Add(CreateValidationMethod());
                 }
+                else
+                {
+                    _currentTypeName = null;
+                }
             }
         }
 
@@ -197,7 +205,7 @@ namespace Niagara.Core
                 attrTypeName = attrTypeName.Substring(0, attrTypeName.Length - "Attribute".Length);
             }
 
-            if (attribute.GetType().IsAssignableFrom(typeof(System.ComponentModel.DataAnnotations.ValidationAttribute)))
+            if (!typeof(System.ComponentModel.DataAnnotations.ValidationAttribute).IsAssignableFrom(attribute.GetType()))
             {
                 throw new ArgumentException("The attribute is not an ValidationAttribute derived class: " + attrTypeName);
             }
@@ -218,9 +226,8 @@ namespace Niagara.Core
         List<CodeAttributeArgument> constructorParams = new List<CodeAttributeArgument>();
 
             // Constructors are tried from fewest parameters to most, so a later constructor that
-            // can be satisfied overwrites the earlier choice. constructorParams is cleared for
-            // each constructor with parameters, so the arguments of the last one attempted are
-            // kept.
+            // can be satisfied overwrites the earlier choice. Each constructor's arguments are
+            // gathered apart and kept only together with the instance that they built.
             foreach (ConstructorInfo constructorInfo in constructors.OrderBy(c => c.GetParameters().Count()))
             {
                 ParameterInfo[] parameters = constructorInfo.GetParameters();
@@ -232,7 +239,7 @@ namespace Niagara.Core
                 }
                 else
                 {
-                    constructorParams.Clear();
+                    List<CodeAttributeArgument> candidateParams = new List<CodeAttributeArgument>();
                     object[] paramValues = new object[parameters.Count()];
                     int i = 0;
 
@@ -256,11 +263,11 @@ namespace Niagara.Core
                             // exception.
                             if (propType.IsPrimitive || propType == typeof(string))
                             {
-                                constructorParams.Add(new CodeAttributeArgument(new CodePrimitiveExpression(propValue)));
+                                candidateParams.Add(new CodeAttributeArgument(new CodePrimitiveExpression(propValue)));
                             }
                             else if (propType.IsEnum)
                             {
-                                constructorParams.Add(new CodeAttributeArgument(new CodeFieldReferenceExpression(
+                                candidateParams.Add(new CodeAttributeArgument(new CodeFieldReferenceExpression(
                                     new CodeTypeReferenceExpression(propValue.GetType()), Enum.GetName(propValue.GetType(), propValue))));
                             }
                             else
@@ -276,6 +283,7 @@ namespace Niagara.Core
                                 // matching property. A constructor with an unmatched parameter
                                 // never reaches this line.
                                 dummyAttrInstance = Activator.CreateInstance(attrType, paramValues);
+                                constructorParams = candidateParams;
                             }
                         }
                     }

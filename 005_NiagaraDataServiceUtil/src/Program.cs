@@ -82,11 +82,10 @@ namespace NiagaraDataServiceUtil
             }
 
             //Create generator - validation code gen 
-            StreamWriter fStream;
+            StreamWriter fStream = null;
             try 
             { 
-                // The writer is never flushed or closed in this method. Output can therefore
-                // depend on buffered data being written when the process exits.
+                // The writer is closed in the finally block, so all output reaches the file.
                 fStream = new StreamWriter(cl.OutputPath); 
                 ValidationDataServiceProxyGenerator generator = new ValidationDataServiceProxyGenerator(metadataReader, fStream, cl.Namespace, new ReflectionAttributeMetadataProvider(entityAssembly));
                 // Exact-string comparison, so options are case-sensitive here even if the parser
@@ -121,9 +120,10 @@ namespace NiagaraDataServiceUtil
             }
             finally 
             { 
-                // The metadata reader is closed on every path through the try block, including the
-                // returns.
+                // The metadata reader and the output writer are closed on every path through the
+                // try block, including the returns.
                 metadataReader.Close(); 
+                fStream?.Close();
             } 
         }
     }

@@ -100,9 +100,18 @@ namespace NiagaraDataServiceUtil.Tests
         [Fact]
         public void WithoutValidationTheClientHasNone()
         {
+            Assert.Equal(0, Generate("/v"));
             Assert.Equal(0, Generate());
             Assert.DoesNotContain("ValidateProperty", File.ReadAllText(_output));
             Assert.False(HasValidationAttribute(Compile().GetType("XBoxClient.Game")));
+        }
+
+        [Fact]
+        public void AnAttributeKeepsTheArgumentsOfTheConstructorThatBuiltIt()
+        {
+            Assert.Equal(0, Run(_root, typeof(XBoxGamesModel.Game).Assembly.Location, _output, "XBoxClient", "/v"));
+            Assert.Contains("DataType(System.ComponentModel.DataAnnotations.DataType.EmailAddress)", File.ReadAllText(_output));
+            Compile();
         }
 
         [Fact]
@@ -155,5 +164,18 @@ namespace NiagaraDataServiceUtil.Tests
             Assert.Empty(provider.GetPropertyAttributes("XBoxGamesModel.Game", "Rating"));
             Assert.NotEmpty(provider.GetPropertyAttributes("XBoxGamesModel.Game", "Name"));
         }
+    }
+}
+
+namespace XBoxGamesModel
+{
+    /// <summary>
+    /// An entity class of the model, in an entity assembly of its own: DataTypeAttribute's last
+    /// constructor (customDataType) can't be completed from this instance.
+    /// </summary>
+    public class Game
+    {
+        [DataType(DataType.EmailAddress)]
+        public string Description { get; set; }
     }
 }
