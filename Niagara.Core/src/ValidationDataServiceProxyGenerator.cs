@@ -223,7 +223,7 @@ namespace Niagara.Core
 
             // Establish the default constructor params and values by comparing the instatiated instance and a newly
             // created instance.  The properties that are not equal will need to be set
-        List<CodeAttributeArgument> constructorParams = new List<CodeAttributeArgument>();
+            List<CodeAttributeArgument> constructorParams = new List<CodeAttributeArgument>();
 
             // Constructors are tried from fewest parameters to most, so a later constructor that
             // can be satisfied overwrites the earlier choice. Each constructor's arguments are
